@@ -98,7 +98,7 @@ namespace Celeste.Mod.CheeseHelper.Code
         {
             if (this.angleOffset != 0f)
             {
-                this.speed = this.speed.Rotate(this.angleOffset);
+                this.speed = Calc.Rotate(this.speed, this.angleOffset);
             }
 
             this.perp = Calc.SafeNormalize(Calc.Perpendicular(this.speed));
