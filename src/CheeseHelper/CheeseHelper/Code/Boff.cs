@@ -21,7 +21,7 @@ namespace Celeste.Mod.CheeseHelper.Code{
         public bool firstCol = false;
         public int jumpStart;
         public int jumpEnd;
-        public bool grounded;
+        public bool grounded = true;
         public bool noHurt;
 
         int dashNeed;
