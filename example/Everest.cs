@@ -25,7 +25,8 @@ public static class Everest {
         Assembly assembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(loaded => loaded.GetName().Name == name) ?? Assembly.LoadFrom(dll);
         Logger.Log(LogLevel.Info, "Everest", $"Loading {metadata["Name"]} {metadata["Version"]} from {dll}");
 
-        Type moduleType = assembly.GetTypes().First(type => typeof(EverestModule).IsAssignableFrom(type) && !type.IsAbstract);
+        Type[] types = assembly.GetTypes();
+        Type moduleType = types.First(type => typeof(EverestModule).IsAssignableFrom(type) && !type.IsAbstract);
         ((EverestModule)Activator.CreateInstance(moduleType)).Load();
 
         string gameplay = Path.Combine(modFolder, "Graphics", "Atlases", "Gameplay");
@@ -34,7 +35,7 @@ public static class Everest {
         GFX.SpriteBank.Load(Path.Combine(modFolder, "Graphics", "Sprites.xml"));
 
         var loaders = new Dictionary<string, EntityLoader>();
-        foreach (Type type in assembly.GetTypes())
+        foreach (Type type in types)
             foreach (string id in type.GetCustomAttributes<CustomEntityAttribute>().SelectMany(attribute => attribute.IDs)) {
                 ConstructorInfo withData = type.GetConstructor(new[] { typeof(EntityData), typeof(Vector2) });
                 loaders[id] = withData != null
