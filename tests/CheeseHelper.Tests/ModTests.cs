@@ -50,6 +50,9 @@ public class ModTests {
             "talk 1", "talk 3", "frames 60");
         Assert.True(Flag(run, "hit"));
         Assert.False(Flag(run, "missed"));
+        // With confirm not held, the shooter's routine waits for the next frame.
+        var routine = ((Shooter)run.Entities[0]).Shootyshoot();
+        Assert.True(System.Threading.Tasks.Task.Run(routine.MoveNext).Wait(1000));
     }
 
     [Fact]

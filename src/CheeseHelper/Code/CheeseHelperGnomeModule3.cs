@@ -59,6 +59,7 @@ namespace Celeste.Mod.CheeseHelper.Code
                     }
                     yield return 5f;
                 }
+                yield return null;
             }
         }
 
