@@ -14,7 +14,6 @@ namespace Celeste.Mod.CheeseHelper.Code
     })]
     public class ProjectileReceiver : Solid
     {
-        // Token: 0x06000238 RID: 568 RVA: 0x0003E480 File Offset: 0x0003C680
         public ProjectileReceiver(EntityData data, Vector2 offset) : base(data.Position + offset, 16f, 16f, false)
         {
             OnDashCollide = new DashCollision(OnDashed);
@@ -50,14 +49,12 @@ namespace Celeste.Mod.CheeseHelper.Code
         }
 
 
-        // Token: 0x06000239 RID: 569 RVA: 0x00006B46 File Offset: 0x00004D46
         private DashCollisionResults OnDashed(Player player, Vector2 direction)
         {
             this.Attack(-direction);
             return DashCollisionResults.NormalCollision;
         }
 
-        // Token: 0x0600023A RID: 570 RVA: 0x00006B65 File Offset: 0x00004D65
         public override void Update()
         {
             base.Update();
@@ -94,7 +91,6 @@ namespace Celeste.Mod.CheeseHelper.Code
         }
 
 
-        // Token: 0x0600023C RID: 572 RVA: 0x0003E858 File Offset: 0x0003CA58
         public override void Render()
         {
             //|@ - - - - - - - - - - - @|
@@ -194,7 +190,6 @@ namespace Celeste.Mod.CheeseHelper.Code
         }
 
 
-        // Token: 0x0600023E RID: 574 RVA: 0x0003EB30 File Offset: 0x0003CD30
         public void Attack(Vector2 direction)
         {
             if (string.IsNullOrWhiteSpace(this.flag))
@@ -206,45 +201,33 @@ namespace Celeste.Mod.CheeseHelper.Code
             }
         }
 
-        // Token: 0x06000240 RID: 576 RVA: 0x0003EDEB File Offset: 0x0003CFEB
         public override void Removed(Scene scene)
         {
             base.Removed(scene);
         }
 
-        // Token: 0x04000704 RID: 1796
         public string receiveDir;
 
-        // Token: 0x04000705 RID: 1797
         public float rcv_angle;
 
-        // Token: 0x04000706 RID: 1798
         public float angle;
 
-        // Token: 0x04000707 RID: 1799
         public float angleD;
 
-        // Token: 0x04000708 RID: 1800
         public bool useTwoEnds;
 
-        // Token: 0x04000709 RID: 1801
         public string flag;
 
         
 
-        // Token: 0x0400070A RID: 1802
         private SoundSource chargeSfx;
 
-        // Token: 0x0400070B RID: 1803
         private string rcv_str;
 
-        // Token: 0x0400070C RID: 1804
         private string sht_A;
 
-        // Token: 0x0400070F RID: 1807
         private string sht_B;
 
-        // Token: 0x0400070E RID: 1806
         private MTexture texture;
 
         public float ballAngle;

@@ -6,31 +6,23 @@ using Celeste.Mod.Entities;
 
 namespace Celeste.Mod.CheeseHelper.Code
 {
-    // Token: 0x0200000E RID: 14
     [CustomEntity(new string[]
     {
         "CheeseHelper/Shooter"
     })]
     public class Shooter : Entity
     {
-        // Token: 0x0400006F RID: 111
-       
         public Sprite Sprite;
 
-        // Token: 0x04000072 RID: 114
         private TalkComponent talk;
 
-        // Token: 0x04000073 RID: 115
         private SoundSource chargeSfx;
 
-        // Token: 0x04000074 RID: 116
         public float shotDir;
 
-        // Token: 0x04000075 RID: 117
         private MTexture texture;
 
 
-        // Token: 0x0600005D RID: 93 RVA: 0x00002828 File Offset: 0x00000A28
         public Shooter(EntityData data, Vector2 offset) : base(data.Position + offset)
         {
             shotDir = data.Float("angle", 0f);
@@ -40,7 +32,6 @@ namespace Celeste.Mod.CheeseHelper.Code
         }
 
 
-        // Token: 0x06000060 RID: 96 RVA: 0x000028D0 File Offset: 0x00000AD0
         public IEnumerator Shootyshoot()
         {
             Player player = Scene.Tracker.GetEntity<Player>();
@@ -65,7 +56,6 @@ namespace Celeste.Mod.CheeseHelper.Code
 
 
 
-        // Token: 0x06000061 RID: 97 RVA: 0x000028D8 File Offset: 0x00000AD8
         private void Interact(Player player)
         {
             Coroutine autoStopper = new Coroutine(Shootyshoot(), true);
@@ -78,7 +68,6 @@ namespace Celeste.Mod.CheeseHelper.Code
 
 
 
-        // Token: 0x06000065 RID: 101 RVA: 0x00002A08 File Offset: 0x00000C08
         public override void Awake(Scene scene)
         {
             Logger.Log(LogLevel.Warn, "CheeseHelper", "got here 1");
@@ -88,7 +77,6 @@ namespace Celeste.Mod.CheeseHelper.Code
 
 
 
-        // Token: 0x06000067 RID: 103 RVA: 0x00002A31 File Offset: 0x00000C31
         public override void Update()
         {
             if (this.talk.UI != null)
@@ -132,13 +120,11 @@ namespace Celeste.Mod.CheeseHelper.Code
             base.Render();
         }
 
-        // Token: 0x0600006B RID: 107 RVA: 0x00002A7C File Offset: 0x00000C7C
         public override void Removed(Scene scene)
         {
             base.Removed(scene);
         }
 
-        // Token: 0x0600006D RID: 109 RVA: 0x00002AFE File Offset: 0x00000CFE
         private double ToRadians(double degrees)
         {
             return degrees * 0.017453292519943295;
