@@ -20,7 +20,7 @@ namespace Celeste.Mod.CheeseHelper.Code
         {
             rand = new Random();
             timer = 0.4f;
-            angleWORD = "0";
+            angleText = "0";
             timerToDead = 0;
             critRand = 0;
             hostile = false;
@@ -31,50 +31,50 @@ namespace Celeste.Mod.CheeseHelper.Code
             Add(new PlayerCollider(new Action<Player>(this.OnPlayer), null, null));
         }
 
-        public GnomeBall Init(Shooter boss, Vector2 target, float angle, string WORD, int pitch, bool hostile = false)
+        public GnomeBall Init(Shooter shooter, Vector2 target, float angle, string angleText, int pitch, bool hostile = false)
         {
             InitErase();
             tune = pitch;
-            this.boss = boss;
-            this.anchor = (this.Position = boss.Center);
+            this.shooter = shooter;
+            this.anchor = (this.Position = shooter.Center);
             this.angleOffset = angle;
             this.targetPt = target;
             this.dead = (this.hasBeenInCamera = false);
             this.cantKillTimer = GnomeBall.CantKillTime;
             this.appearTimer = GnomeBall.AppearTime;
-            angleWORD = WORD;
+            this.angleText = angleText;
             InitSpeed();
             return this;
         }
 
-        public GnomeBall Init(ProjectileReceiver boss, Vector2 target, float angle, string WORD, int pitch, bool hostile = false)
+        public GnomeBall Init(ProjectileReceiver receiver, Vector2 target, float angle, string angleText, int pitch, bool hostile = false)
         {
             InitErase();
             tune = pitch;
-            this.boss2 = boss;
-            this.anchor = (this.Position = boss.Center);
+            this.receiver = receiver;
+            this.anchor = (this.Position = receiver.Center);
             this.angleOffset = angle;
             this.targetPt = target;
             this.dead = (this.hasBeenInCamera = false);
             this.cantKillTimer = GnomeBall.CantKillTime;
-            angleWORD = WORD;
+            this.angleText = angleText;
             this.appearTimer = GnomeBall.AppearTime;
             InitSpeed();
             return this;
         }
 
-        public GnomeBall Init(Boff boss, Vector2 target, float angle, string WORD, int pitch, bool hostilee = false)
+        public GnomeBall Init(Boff boff, Vector2 target, float angle, string angleText, int pitch, bool hostile = false)
         {
             InitErase();
             this.hostile = true;
             tune = pitch;
-            this.boss3 = boss;
-            this.anchor = (this.Position = boss.Center + new Vector2(16f, -32f));
+            this.boff = boff;
+            this.anchor = (this.Position = boff.Center + new Vector2(16f, -32f));
             this.angleOffset = angle;
             this.targetPt = target;
             this.dead = (this.hasBeenInCamera = false);
             this.cantKillTimer = 0.25f;
-            angleWORD = WORD;
+            this.angleText = angleText;
             this.appearTimer = GnomeBall.AppearTime;
             timer = 4f;
             critRand = rand.Next(100);
@@ -192,7 +192,7 @@ namespace Celeste.Mod.CheeseHelper.Code
                                 Random rnd = new Random();
                                 rcv.pitch = rnd.Next(4) + 1;
                             }
-                            if (this.angleWORD == rcv.rcv_angle.ToString())
+                            if (this.angleText == rcv.rcv_angle.ToString())
                             {
                                 rcv.OnReceive();
                             }
@@ -228,7 +228,7 @@ namespace Celeste.Mod.CheeseHelper.Code
             Level level = base.Scene as Level;
 
             Color color = Color.Blue;
-            if (this.hostile && this.boss == null)
+            if (this.hostile && this.shooter == null)
             {
                 color = Color.White;
                 if (critRand >= 92) color = Color.Black;
@@ -274,11 +274,11 @@ namespace Celeste.Mod.CheeseHelper.Code
 
         private float timerToDead;
 
-        private Shooter boss;
+        private Shooter shooter;
 
-        private ProjectileReceiver boss2;
+        private ProjectileReceiver receiver;
 
-        private Boff boss3;
+        private Boff boff;
         private Level level;
 
         private Vector2 speed;
@@ -301,7 +301,7 @@ namespace Celeste.Mod.CheeseHelper.Code
 
         private float timer;
 
-        private string angleWORD;
+        private string angleText;
 
         private int critRand;
 
