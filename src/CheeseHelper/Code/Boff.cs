@@ -370,18 +370,16 @@ namespace Celeste.Mod.CheeseHelper.Code{
 
         public void UpdateVelocity(){
             Level level = base.Scene as Level;
-            Player player=Engine.Scene.Tracker.GetEntity<Player>();
             if(base.MoveVCollideSolids(this.velocity.Y * Engine.DeltaTime * 16f, false, null)){
                 if(collide==false&&grounded){
                     this.velocity.Y=0;
                     float shakeSmall=0.3f;
-                    Level levela = base.Scene as Level;
                     if(firstCol==false){
                         shakeSmall=1;
                     }
                     if(firstCol==false)
                         sprite.Play("introMain");
-                    levela.Shake(shakeSmall);
+                    level.Shake(shakeSmall);
                     Audio.Play("event:/game/general/fallblock_impact",this.Center);
                     collide=true;
                     firstCol=true;

@@ -32,7 +32,7 @@ namespace Celeste.Mod.CheeseHelper.Code{
         public int health = 120;
         
         public BoffHPController(EntityData data,Vector2 offset) : base(data.Position + offset, 16f, 16f, false){
-            base.Tag = (int)Tags.HUD;
+            base.Tag = Tags.HUD;
 
         }
         public override void Awake(Scene scene)

@@ -28,7 +28,7 @@ namespace Celeste.Mod.CheeseHelper.Code
             Add(this.sprite = GFX.SpriteBank.Create("badeline_projectile"));
             base.Collider = new Hitbox(4f, 4f, -2f, -2f);
             base.Depth = -1000000;
-            Add(new PlayerCollider(new Action<Player>(this.OnPlayer), null, null));
+            Add(new PlayerCollider(this.OnPlayer, null, null));
         }
 
         public GnomeBall Init(Shooter shooter, Vector2 target, float angle, string angleText, int pitch, bool hostile = false)
@@ -225,8 +225,6 @@ namespace Celeste.Mod.CheeseHelper.Code
 
         public override void Render()
         {
-            Level level = base.Scene as Level;
-
             Color color = Color.Blue;
             if (this.hostile && this.shooter == null)
             {

@@ -16,7 +16,7 @@ namespace Celeste.Mod.CheeseHelper.Code
     {
         public ProjectileReceiver(EntityData data, Vector2 offset) : base(data.Position + offset, 16f, 16f, false)
         {
-            OnDashCollide = new DashCollision(OnDashed);
+            OnDashCollide = OnDashed;
             this.receiveDir = data.Attr("rcv_dir", "Up");
             this.flag = data.Attr("flag", "Brainz");
             this.angle = data.Float("angle", 0f);
@@ -45,7 +45,7 @@ namespace Celeste.Mod.CheeseHelper.Code
             }
 
             Add(this.chargeSfx = new SoundSource());
-            texture = GFX.Game[string.Concat("Zenravio/MountSteep/gnomepuzzle/receiver/", this.rcv_str, this.sht_A, this.sht_B)];
+            texture = GFX.Game[string.Concat(mainPath, this.rcv_str, this.sht_A, this.sht_B)];
         }
 
 
@@ -99,58 +99,55 @@ namespace Celeste.Mod.CheeseHelper.Code
 
             if (string.IsNullOrWhiteSpace(flag))
             {
-                float num = rcv_angle;
-                if (num == 0)
+                if (rcv_angle == 0)
                 {
                     rcv_str = "L";
                 }
-                else if (num == 90)
+                else if (rcv_angle == 90)
                 {
                     rcv_str = "U";
                 }
-                else if (num == 180)
+                else if (rcv_angle == 180)
                 {
                     rcv_str = "R";
                 }
-                else if (num == 270)
+                else if (rcv_angle == 270)
                 {
                     rcv_str = "D";
                 }
 
-                float num2 = angle;
-                if (num2 == 0)
+                if (angle == 0)
                 {
                     sht_A = "R";
                 }
-                else if (num2 == 90)
+                else if (angle == 90)
                 {
                     sht_A = "D";
                 }
-                else if (num2 == 180)
+                else if (angle == 180)
                 {
                     sht_A = "L";
                 }
-                else if (num2 == 270)
+                else if (angle == 270)
                 {
                     sht_A = "U";
                 }
 
                 if (useTwoEnds)
                 {
-                    float num3 = angleD;
-                    if (num3 == 0)
+                    if (angleD == 0)
                     {
                         sht_B = "R";
                     }
-                    else if (num3 == 90)
+                    else if (angleD == 90)
                     {
                         sht_B = "D";
                     }
-                    else if (num3 == 180)
+                    else if (angleD == 180)
                     {
                         sht_B = "L";
                     }
-                    else if (num3 == 270)
+                    else if (angleD == 270)
                     {
                         sht_B = "U";
                     }
@@ -159,30 +156,29 @@ namespace Celeste.Mod.CheeseHelper.Code
                 {
                     sht_B = "N";
                 }
-                texture = GFX.Game[string.Concat("Zenravio/MountSteep/gnomepuzzle/receiver/", this.rcv_str, this.sht_A, this.sht_B)];
+                texture = GFX.Game[string.Concat(mainPath, this.rcv_str, this.sht_A, this.sht_B)];
             }
             else
             {
                 {
-                    float num = rcv_angle;
-                    if (num == 0)
+                    if (rcv_angle == 0)
                     {
                         rcv_str = "L";
                     }
-                    else if (num == 90)
+                    else if (rcv_angle == 90)
                     {
                         rcv_str = "U";
                     }
-                    else if (num == 180)
+                    else if (rcv_angle == 180)
                     {
                         rcv_str = "R";
                     }
-                    else if (num == 270)
+                    else if (rcv_angle == 270)
                     {
                         rcv_str = "D";
                     }
 
-                    texture = GFX.Game["Zenravio/MountSteep/gnomepuzzle/receiver/FLAG" + this.rcv_str];
+                    texture = GFX.Game[mainPath + "FLAG" + this.rcv_str];
                 }
             }
             texture.DrawCentered(Position);

@@ -1,3 +1,4 @@
+using System;
 using Microsoft.Xna.Framework;
 using Monocle;
 using System.Collections;
@@ -127,7 +128,7 @@ namespace Celeste.Mod.CheeseHelper.Code
 
         private double ToRadians(double degrees)
         {
-            return degrees * 0.017453292519943295;
+            return degrees * (Math.PI / 180);
         }
     }
 }
